@@ -75,7 +75,7 @@ public partial class TileController : TileMap
 		 // opens; it is not refreshed if the tile changes while the menu is open.
 		 if(GetCellAtlasCoords(mainLayer,currentTile)== Hexes.p2.AtlasCoords){
 			button2.MouseEntered += () => {
-				setInfo("Capture 25GOLD");
+				setInfo("Capture 20GOLD");
 				
 			};
 		}else{
