@@ -139,6 +139,6 @@ public class Host
 		}
 	}
 
-	private static string TileName(Vector2I atlasCoords) => typeof(Hexes).GetFields()
+	public static string TileName(Vector2I atlasCoords) => typeof(Hexes).GetFields(BindingFlags.Public | BindingFlags.Static)
 		.FirstOrDefault(field => field.GetValue(null) is Hexes.HexTile tile && tile.AtlasCoords == atlasCoords)?.Name;
 }
