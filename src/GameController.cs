@@ -59,7 +59,7 @@ public partial class GameController : Node2D
 		HashSet<Vector2I> visited = new HashSet<Vector2I>();
 		foreach (Vector2I cell in tileController.GetUsedCells(TileController.unitLayer))
 		{
-			if (!IsOwnUnit(cell, Hexes.knight.AtlasCoords) || !visited.Add(cell))
+			if (!IsOwn(TileController.unitLayer, cell, Hexes.knight.AtlasCoords) || !visited.Add(cell))
 			{
 				continue;
 			}
@@ -72,7 +72,7 @@ public partial class GameController : Node2D
 				group.Add(current);
 				foreach (Vector2I next in GetAdjacentCoords(current))
 				{
-					if (IsOwnUnit(next, Hexes.knight.AtlasCoords) && visited.Add(next))
+					if (IsOwn(TileController.unitLayer, next, Hexes.knight.AtlasCoords) && visited.Add(next))
 					{
 						open.Push(next);
 					}
@@ -97,8 +97,10 @@ public partial class GameController : Node2D
 
 	public void EndPlayerTurn()
 	{
-		gold += CountOwnHexes() + 2 * CountOwnUnits(Hexes.farmer.AtlasCoords)
-			- CountOwnUnits(Hexes.knight.AtlasCoords) - CountOwnUnits(Hexes.priest.AtlasCoords);
+		gold += CountOwn(TileController.mainLayer, Hexes.p1.AtlasCoords)
+			+ 2 * CountOwn(TileController.unitLayer, Hexes.farmer.AtlasCoords)
+			- CountOwn(TileController.unitLayer, Hexes.knight.AtlasCoords)
+			- CountOwn(TileController.unitLayer, Hexes.priest.AtlasCoords);
 		roundMoves = 0;
 		movesLeft = true;
 		ProcessGameplayTiles();
@@ -109,7 +111,7 @@ public partial class GameController : Node2D
 	public void WinCondition()
 	{
 		clockRunning = false;
-		int points = CountOwnHexes();
+		int points = CountOwn(TileController.mainLayer, Hexes.p1.AtlasCoords);
 		foreach (List<Vector2I> group in knightGroups)
 		{
 			points += group.Count * group.Count;
@@ -127,31 +129,19 @@ public partial class GameController : Node2D
 		GetNode<menuController>("/root/MenuController").GotoScene(1);
 	}
 
-	private bool IsOwnUnit(Vector2I cell, Vector2I unitAtlas)
+	// Whether the cell holds that tile on the given layer and is a p1 hex.
+	private bool IsOwn(int layer, Vector2I cell, Vector2I atlasCoords)
 	{
-		return tileController.GetCellAtlasCoords(TileController.unitLayer, cell) == unitAtlas
+		return tileController.GetCellAtlasCoords(layer, cell) == atlasCoords
 			&& tileController.GetCellAtlasCoords(TileController.mainLayer, cell) == Hexes.p1.AtlasCoords;
 	}
 
-	private int CountOwnUnits(Vector2I unitAtlas)
+	private int CountOwn(int layer, Vector2I atlasCoords)
 	{
 		int count = 0;
-		foreach (Vector2I cell in tileController.GetUsedCells(TileController.unitLayer))
+		foreach (Vector2I cell in tileController.GetUsedCells(layer))
 		{
-			if (IsOwnUnit(cell, unitAtlas))
-			{
-				count++;
-			}
-		}
-		return count;
-	}
-
-	private int CountOwnHexes()
-	{
-		int count = 0;
-		foreach (Vector2I cell in tileController.GetUsedCells(TileController.mainLayer))
-		{
-			if (tileController.GetCellAtlasCoords(TileController.mainLayer, cell) == Hexes.p1.AtlasCoords)
+			if (IsOwn(layer, cell, atlasCoords))
 			{
 				count++;
 			}
