@@ -147,13 +147,7 @@ namespace Godot
 		public void Frame()
 		{
 			Flush();
-			foreach (Node node in Root.Subtree())
-			{
-				if (node.tree == this)
-				{
-					node._Process(1.0 / 60);
-				}
-			}
+			EachNode(node => node._Process(1.0 / 60));
 			Flush();
 		}
 
@@ -170,18 +164,18 @@ namespace Godot
 		/// <summary>Delivers an event to every node's _Input, then to every _UnhandledInput.</summary>
 		public void Input(InputEvent @event)
 		{
+			EachNode(node => node._Input(@event));
+			EachNode(node => node._UnhandledInput(@event));
+		}
+
+		// Tree order; a node freed meanwhile is passed over.
+		private void EachNode(Action<Node> action)
+		{
 			foreach (Node node in Root.Subtree())
 			{
 				if (node.tree == this)
 				{
-					node._Input(@event);
-				}
-			}
-			foreach (Node node in Root.Subtree())
-			{
-				if (node.tree == this)
-				{
-					node._UnhandledInput(@event);
+					action(node);
 				}
 			}
 		}
