@@ -155,7 +155,7 @@ public partial class TileController : TileMap
 
 			// Check if the clicked cell is occupied by an enemy knight
 			if (GetCellSourceId(unitLayer,currentTile) != -1 && GetCellAtlasCoords(unitLayer,currentTile) != Hexes.castle.AtlasCoords && 
-				GetCellAtlasCoords(mainLayer,currentTile) == Hexes.p2.AtlasCoords && foundKnight)
+				GetCellAtlasCoords(mainLayer,currentTile) == Hexes.p2.AtlasCoords && foundKnight && gameController.movesLeft)
 			{
 				if (knightGroupIndex != -1)
 				{
@@ -196,7 +196,7 @@ public partial class TileController : TileMap
 				}
 			}
 			else if (GetCellAtlasCoords(unitLayer,currentTile) == Hexes.castle.AtlasCoords && 
-				GetCellAtlasCoords(mainLayer,currentTile) == Hexes.p2.AtlasCoords && foundKnight)
+				GetCellAtlasCoords(mainLayer,currentTile) == Hexes.p2.AtlasCoords && foundKnight && gameController.movesLeft)
 			{
 				
 				SetCell(unitLayer,knightCoord, -1);

@@ -161,10 +161,13 @@ public class JobTests : GameTest
 	[Fact]
 	public void ALoneKnightIsSpentTakingAnEnemyUnitsHex()
 	{
-		Run("press Challenge");
+		Run("press Challenge", "press Start");
 		Capture(2, 1);
 		Capture(3, 1);
-		Run("click " + At(1, 1), "click " + At(3, 1), "rclick " + At(4, 1), "press Attack");
+		Run("click " + At(1, 1), "click " + At(3, 1), "click " + At(3, 1), "click " + At(2, 1), "click " + At(2, 1), "click " + At(3, 1));
+		Run("rclick " + At(4, 1), "press Attack");
+		Assert.Equal("p2", Tile(Main, 4, 1));
+		Run("key Space", "rclick " + At(4, 1), "press Attack");
 		Assert.Equal("p1", Tile(Main, 4, 1));
 		Assert.Null(Tile(Units, 4, 1));
 		Assert.Null(Tile(Units, 3, 1));
