@@ -45,8 +45,11 @@ public partial class Test : Node2D
     public void TutorialPress()
     {
         Texture2D background = (Texture2D)GD.Load("EndScreen.PNG");
-		// Each press builds a new overlay and overwrites the field, so pressing twice leaves the
-		// earlier one unreachable by Escape.
+		// While the overlay is open, another press keeps it, so Escape always reaches it.
+		if (IsInstanceValid(img))
+		{
+			return;
+		}
 		img = new TextureRect();
         img.Texture = background;
         // Sized to a 1920 by 1080 screen so the backdrop covers the whole menu.
