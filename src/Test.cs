@@ -44,12 +44,12 @@ public partial class Test : Node2D
 
     public void TutorialPress()
     {
-        Texture2D background = (Texture2D)GD.Load("EndScreen.PNG");
 		// While the overlay is open, another press keeps it, so Escape always reaches it.
 		if (IsInstanceValid(img))
 		{
 			return;
 		}
+        Texture2D background = (Texture2D)GD.Load("EndScreen.PNG");
 		img = new TextureRect();
         img.Texture = background;
         // Sized to a 1920 by 1080 screen so the backdrop covers the whole menu.
