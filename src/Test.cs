@@ -21,13 +21,12 @@ public partial class Test : Node2D
     }
 
     public override void _UnhandledInput(InputEvent @event) {
-        if(@event is InputEventKey)
+        if(@event is InputEventKey keyEvent)
         {
-            var test = @event as InputEventKey;
             
             // Escape closes the tutorial only while it exists; IsInstanceValid guards both the
             // first press and repeats after the overlay is freed.
-            if(test.Keycode == Key.Escape && test.Pressed && IsInstanceValid(img))
+            if(keyEvent.Keycode == Key.Escape && keyEvent.Pressed && IsInstanceValid(img))
             {
                 // Freeing the backdrop also frees the text and pictures, which are all its
                 // children.
@@ -80,46 +79,44 @@ public partial class Test : Node2D
             +"You gain more points for \nconnecting your units in groups"
             +"\n" + "Pressing R will reset your Run\n" + "Press ESC to go back";          
 
-        LabelSettings tutorialLabels = new LabelSettings();
-        // The freshly built settings object is replaced right away by the loaded resource.
-        tutorialLabels = (LabelSettings)GD.Load("res://32Text.tres");
+        LabelSettings tutorialLabels = (LabelSettings)GD.Load("res://32Text.tres");
         tutorialText.LabelSettings = tutorialLabels;
 
         img.AddChild(tutorialText);
 
 
         Texture2D tutorial4 = (Texture2D)GD.Load("res://Tutorial pic4.PNG");
-        TextureRect tutorialTutorial4 = new TextureRect();
-        tutorialTutorial4.Texture = tutorial4;
-        tutorialTutorial4.Position = new Vector2(20,20);
-        tutorialTutorial4.ZIndex = 3;
-        img.AddChild(tutorialTutorial4);
+        TextureRect tutorialPic4 = new TextureRect();
+        tutorialPic4.Texture = tutorial4;
+        tutorialPic4.Position = new Vector2(20,20);
+        tutorialPic4.ZIndex = 3;
+        img.AddChild(tutorialPic4);
 
         Texture2D tutorial3 = (Texture2D)GD.Load("res://Tutorial pic3.PNG");
-        TextureRect tutorialTutorial3 = new TextureRect();
-        tutorialTutorial3.Texture = tutorial3;
-        tutorialTutorial3.Position = new Vector2(20,180);
-        tutorialTutorial3.ZIndex = 3;
-        img.AddChild(tutorialTutorial3);
+        TextureRect tutorialPic3 = new TextureRect();
+        tutorialPic3.Texture = tutorial3;
+        tutorialPic3.Position = new Vector2(20,180);
+        tutorialPic3.ZIndex = 3;
+        img.AddChild(tutorialPic3);
        
         Texture2D tutorial2 = (Texture2D)GD.Load("res://Tutorial pic2.PNG");
-        TextureRect tutorialTutorial2 = new TextureRect();
-        tutorialTutorial2.Texture = tutorial2;
-        tutorialTutorial2.Position = new Vector2(20,475);
-        tutorialTutorial2.ZIndex = 4;
-        img.AddChild(tutorialTutorial2);
+        TextureRect tutorialPic2 = new TextureRect();
+        tutorialPic2.Texture = tutorial2;
+        tutorialPic2.Position = new Vector2(20,475);
+        tutorialPic2.ZIndex = 4;
+        img.AddChild(tutorialPic2);
 
         Texture2D tutorial1 = (Texture2D)GD.Load("res://Tutorial pic1.PNG");
-        TextureRect tutorialTutorial1 = new TextureRect();
-        tutorialTutorial1.Texture = tutorial1;
-        tutorialTutorial1.Position = new Vector2(20,666);
-        tutorialTutorial1.ZIndex = 6;
+        TextureRect tutorialPic1 = new TextureRect();
+        tutorialPic1.Texture = tutorial1;
+        tutorialPic1.Position = new Vector2(20,666);
+        tutorialPic1.ZIndex = 6;
 
         // A size this small is raised to the control's minimum size, so the texture's own size
         // still decides how it is drawn.
-        tutorialTutorial1.Size = new Vector2(0.7f,0.7f);
+        tutorialPic1.Size = new Vector2(0.7f,0.7f);
 
-        img.AddChild(tutorialTutorial1);
+        img.AddChild(tutorialPic1);
     }
 
 
