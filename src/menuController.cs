@@ -6,7 +6,7 @@ public partial class menuController : Node
 
     public string WinInfo = "Time:";
 
-    private Node mainMenuNode { get; set; }
+    private Node currentScene { get; set; }
     private Node gameplayNode { get; set; }
 
     private string playerId;
@@ -17,7 +17,7 @@ public partial class menuController : Node
         Viewport root = GetTree().Root;
         // Takes the root's second child as the current scene, so this autoload must be loaded
         // first in the root's child order.
-        mainMenuNode = root.GetChild(1);
+        currentScene = root.GetChild(1);
         playerId = Guid.NewGuid().ToString();
     }
 
@@ -49,34 +49,34 @@ public partial class menuController : Node
     {
         // Frees at once rather than queueing, which is only safe because callers reach here
         // through CallDeferred.
-        mainMenuNode.Free();
+        currentScene.Free();
 
         PackedScene GameplayScene = (PackedScene)ResourceLoader.Load("res://Gameplay.tscn");
 
         // The new scene replaces the tracked node so the next switch frees it in turn.
-        mainMenuNode = GameplayScene.Instantiate();
+        currentScene = GameplayScene.Instantiate();
 
-        GetTree().Root.AddChild(mainMenuNode);
+        GetTree().Root.AddChild(currentScene);
     }
 
     public void goToEndGame()
     {
-        mainMenuNode.Free();
+        currentScene.Free();
 
-        PackedScene GameplayScene = (PackedScene)ResourceLoader.Load("res://EndScreen.tscn");
+        PackedScene EndScreenScene = (PackedScene)ResourceLoader.Load("res://EndScreen.tscn");
 
-        mainMenuNode = GameplayScene.Instantiate();
+        currentScene = EndScreenScene.Instantiate();
 
-        GetTree().Root.AddChild(mainMenuNode);
+        GetTree().Root.AddChild(currentScene);
     }
     public void goToMainMenu()
     {
-        mainMenuNode.Free();
+        currentScene.Free();
 
-        PackedScene GameplayScene = (PackedScene)ResourceLoader.Load("res://MainMenu.tscn");
+        PackedScene MainMenuScene = (PackedScene)ResourceLoader.Load("res://MainMenu.tscn");
 
-        mainMenuNode = GameplayScene.Instantiate();
+        currentScene = MainMenuScene.Instantiate();
 
-        GetTree().Root.AddChild(mainMenuNode);
+        GetTree().Root.AddChild(currentScene);
     }
 }
