@@ -13,7 +13,6 @@ public partial class TileController : TileMap
 	public const int unitLayer = 3;
 	public const int selectedLayer = 1;
 	Vector2I localMap = Vector2I.Zero;
-	Vector2 localMap2 = Vector2.Zero;
 	Vector2I atlasPos = Vector2I.Zero;
 	Vector2I atlasPosUnits = Vector2I.Zero;
 	Vector2I lastLocalMap = Vector2I.Zero;
@@ -372,7 +371,6 @@ public partial class TileController : TileMap
 		 // Same screen-to-map conversion as the context menu, so hover and right-click resolve to
 		 // the same tile.
 		 localMap = LocalToMap(new Vector2((mouseEvent.Position.X) / camera.Zoom.X + camera.Position.X, (mouseEvent.Position.Y) / camera.Zoom.Y + camera.Position.Y));
-		 localMap2 = ToLocal(localMap);
 			atlasPos = GetCellAtlasCoords(mainLayer,localMap);
 			atlasPosUnits = GetCellAtlasCoords(unitLayer,localMap);
 			

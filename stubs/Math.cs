@@ -24,8 +24,6 @@ namespace Godot
 	{
 		public static readonly Vector2I Zero = new Vector2I(0, 0);
 
-		public static implicit operator Vector2(Vector2I value) => new Vector2(value.X, value.Y);
-
 		public override string ToString() => $"({X}, {Y})";
 	}
 

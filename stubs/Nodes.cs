@@ -193,8 +193,6 @@ namespace Godot
 	public class Node2D : CanvasItem
 	{
 		public Vector2 Position;
-
-		public Vector2 ToLocal(Vector2 globalPoint) => globalPoint - Position;
 	}
 
 	public class Camera2D : Node2D
