@@ -16,8 +16,8 @@ public partial class TileController : TileMap
 	Vector2I atlasPos = Vector2I.Zero;
 	Vector2I atlasPosUnits = Vector2I.Zero;
 	Vector2I lastLocalMap = Vector2I.Zero;
-	Vector2I origin1;
-	Vector2I unit1;
+	Vector2I selectedOrigin;
+	Vector2I selectedUnitAtlas;
 	public Button button1 = new Button();
     public Button button2 = new Button();
     public Button button3 = new Button();
@@ -315,22 +315,22 @@ public partial class TileController : TileMap
 		return button;
 	}
 
-	private void spawnUnit(Vector2I unitAtlas, Vector2I currenTile)
+	private void spawnUnit(Vector2I unitAtlas, Vector2I currentTile)
     {
 		// Every purchase raises that unit's next price: knight by 3, priest by 2, farmer by 1. For
 		// example, a knight costing 10 becomes 13.
 		if (gameController.gold >= gameController.knightCost && unitAtlas == Hexes.knight.AtlasCoords){
-			SetCell(unitLayer,currenTile, 1, unitAtlas);
+			SetCell(unitLayer,currentTile, 1, unitAtlas);
 			gameController.gold -= gameController.knightCost;
 			gameController.knightCost +=3;
 			gameController.UsedMove();
 		}else if(gameController.gold >= gameController.farmerCost && unitAtlas == Hexes.farmer.AtlasCoords){
-			SetCell(unitLayer,currenTile, 1, unitAtlas);
+			SetCell(unitLayer,currentTile, 1, unitAtlas);
 			gameController.gold -= gameController.farmerCost;
 			gameController.farmerCost++;
 			gameController.UsedMove();
 		}else if(gameController.gold >= gameController.priestCost && unitAtlas == Hexes.priest.AtlasCoords){
-			SetCell(unitLayer,currenTile, 1, unitAtlas);
+			SetCell(unitLayer,currentTile, 1, unitAtlas);
 			gameController.gold -= gameController.priestCost;
 			gameController.priestCost +=2;
 			gameController.UsedMove();
@@ -413,8 +413,8 @@ public partial class TileController : TileMap
 			if(GetCellSourceId(unitLayer,origin) == 1 && GetCellAtlasCoords(mainLayer,origin) == Hexes.p1.AtlasCoords){
 				if(!selectedUnit){
 					SetCell(selectedLayer,origin, 1, Hexes.selected.AtlasCoords);
-					origin1 = origin;
-					unit1 = Unit;
+					selectedOrigin = origin;
+					selectedUnitAtlas = Unit;
 					selectedUnit = true;
 					GD.Print("Selected Unit");
 				}
@@ -423,11 +423,11 @@ public partial class TileController : TileMap
 			// the old tile and selection mark.
 			if(GetCellSourceId(unitLayer,origin) != 1 && GetCellAtlasCoords(mainLayer,origin) == Hexes.p1.AtlasCoords){
 				if(selectedUnit){
-					SetCell(selectedLayer,origin1, -1);
-					SetCell(unitLayer,origin1, -1);
-					SetCell(unitLayer,origin, 1, unit1);
+					SetCell(selectedLayer,selectedOrigin, -1);
+					SetCell(unitLayer,selectedOrigin, -1);
+					SetCell(unitLayer,origin, 1, selectedUnitAtlas);
 					selectedUnit = false;
-					GD.Print($"Placed Unit{unit1} on {origin1} | Unit{unit1} on {origin1} ");
+					GD.Print($"Placed Unit{selectedUnitAtlas} on {selectedOrigin} | Unit{selectedUnitAtlas} on {selectedOrigin} ");
 					
 					gameController.UsedMove();
 				}
