@@ -23,7 +23,6 @@ public partial class Test : Node2D
     public override void _UnhandledInput(InputEvent @event) {
         if(@event is InputEventKey keyEvent)
         {
-            
             // Escape closes the tutorial only while it exists; IsInstanceValid guards both the
             // first press and repeats after the overlay is freed.
             if(keyEvent.Keycode == Key.Escape && keyEvent.Pressed && IsInstanceValid(img))
