@@ -164,6 +164,7 @@ public class JobTests : GameTest
 		Run("press Challenge", "press Start");
 		Capture(2, 1);
 		Capture(3, 1);
+		// Moves three to five walk the knight to (3, 1), to (2, 1) and back, so none are left.
 		Run("click " + At(1, 1), "click " + At(3, 1), "click " + At(3, 1), "click " + At(2, 1), "click " + At(2, 1), "click " + At(3, 1));
 		Run("rclick " + At(4, 1), "press Attack");
 		Assert.Equal("p2", Tile(Main, 4, 1));
